@@ -1,7 +1,7 @@
 using Plugin.LogEventSinks;
 using Serilog;
 using Serilog.Configuration;
-using IFormatProvider = System.IFormatProvider;
+using System;
 
 namespace Plugin.Extensions
 {

@@ -1,7 +1,7 @@
 using Resto.Front.Api;
 using Serilog.Core;
 using Serilog.Events;
-using IFormatProvider = System.IFormatProvider;
+using System;
 
 namespace Plugin.LogEventSinks
 {
