@@ -3,6 +3,7 @@ using Serilog;
 using Serilog.Configuration;
 using System;
 
+#nullable enable
 namespace Plugin.Extensions
 {
     public static class LoggerSinkConfigurationExtensions

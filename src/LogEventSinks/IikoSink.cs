@@ -3,6 +3,7 @@ using Serilog.Core;
 using Serilog.Events;
 using System;
 
+#nullable enable
 namespace Plugin.LogEventSinks
 {
     public class IikoSink : ILogEventSink
