@@ -1,4 +1,3 @@
-#nullable enable
 namespace Plugin
 {
     public static class Consts
@@ -10,6 +9,6 @@ namespace Plugin
         public const string ReleaseType = "dev";
         public const string ProjectName = "iiko-sailplay";
         public const string SourceName = "plugin";
-        public const string? PluginName = "Plugin.SailPlayPlugin";
+        public const string PluginName = "Plugin.SailPlayPlugin";
     }
 }
